@@ -28,7 +28,7 @@ namespace OverweightSkill
             {
                 // The status effect database may not be ready yet; the ObjectDB patch fills the
                 // icon in later.
-                if (!(bool)SkillDefinition.m_icon) SetEncumberedIcon(ObjectDB.instance);
+                if (!SkillDefinition.m_icon) SetEncumberedIcon(ObjectDB.instance);
                 __instance.m_skills.Add(SkillDefinition);
             }
         }
@@ -50,7 +50,7 @@ namespace OverweightSkill
                 // The bonus applies only to the local player.
                 if (__instance != Player.m_localPlayer) return;
                 var skills = __instance.GetSkills();
-                if ((bool)skills) __result += WalkingProgress.CarryBonus(skills.GetSkillLevel(Overweight));
+                if (skills) __result += WalkingProgress.CarryBonus(skills.GetSkillLevel(Overweight));
             }
         }
 
@@ -113,9 +113,9 @@ namespace OverweightSkill
 
         private static void SetEncumberedIcon(ObjectDB database)
         {
-            if (!(bool)database) return;
+            if (!database) return;
             var effect = database.GetStatusEffect(SEMan.s_statusEffectEncumbered);
-            if ((bool)effect) SkillDefinition.m_icon = effect.m_icon;
+            if (effect) SkillDefinition.m_icon = effect.m_icon;
         }
 
         private void FixedUpdate()
