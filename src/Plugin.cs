@@ -34,7 +34,7 @@ namespace OverweightSkill
         }
 
         [HarmonyPatch(typeof(Skills), nameof(Skills.IsSkillValid))]
-        static class LoadSkill
+        static class ValidateSkill
         {
             /// <summary>
             /// Without this the game would reject the added skill type.
