@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using BepInEx;
@@ -18,7 +19,7 @@ namespace OverweightSkill
         [HarmonyPatch(typeof(ObjectDB), "UpdateRegisters")]
         static class LoadEncumberedIcon
         {
-            static void Postfix(ObjectDB __instance) => Plugin.SetEncumberedIcon(__instance);
+            static void Postfix(ObjectDB __instance) => SetEncumberedIcon(__instance);
         }
 
         [HarmonyPatch(typeof(Skills), "Awake")]
@@ -68,11 +69,11 @@ namespace OverweightSkill
         [HarmonyPatch(typeof(Localization), "SetupLanguage")]
         static class LocalizeSkill
         {
-            static void Postfix(string __0, System.Collections.Generic.Dictionary<string, string> ___m_translations)
+            static void Postfix(string __0, Dictionary<string, string> ___m_translations)
                 => SetTranslations(__0, ___m_translations);
         }
 
-        static void SetTranslations(string language, System.Collections.Generic.Dictionary<string, string> words)
+        static void SetTranslations(string language, Dictionary<string, string> words)
         {
             bool french = language == "French";
             words[NameKey] = french ? "Surcharge" : "Overweight";
@@ -105,7 +106,7 @@ namespace OverweightSkill
         {
             var localization = Localization.instance;
             SetTranslations(localization.GetSelectedLanguage(),
-                AccessTools.FieldRefAccess<Localization, System.Collections.Generic.Dictionary<string, string>>(
+                AccessTools.FieldRefAccess<Localization, Dictionary<string, string>>(
                     localization, "m_translations"));
         }
 
